@@ -1,0 +1,165 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.UI;
+
+// Does Unity's part: registers the scenes in build order, feeds typed input to the frames and
+// shows what the screen would.
+public static class Host
+{
+    public static void start(string scene)
+    {
+        Engine.reset();
+        Engine.addScene("Menu", MenuScenes.menu);
+        Engine.addScene("Opening", MenuScenes.opening);
+        Engine.addScene("Tutorial", () => { });
+        Engine.addScene("Tempel Dungeon", () => { });
+        Engine.addScene("Death", MenuScenes.death);
+        Engine.addScene("Tempel Miniboss", () => { });
+        Engine.loadScene(scene);
+    }
+
+    public static bool quit
+    {
+        get { return Engine.quitRequested; }
+    }
+
+    // Runs one typed command; false for a blank line or a comment.
+    public static bool execute(string line)
+    {
+        int hash = line.IndexOf('#');
+        string[] words = (hash >= 0 ? line.Substring(0, hash) : line).Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
+        if (words.Length == 0)
+        {
+            return false;
+        }
+        switch (words[0])
+        {
+            case "wait":
+                Engine.run(number(words, 1, 0));
+                break;
+            case "key":
+                hold(words[1], words);
+                break;
+            case "click":
+                hold("Fire1", words);
+                break;
+            case "rclick":
+                hold("Fire2", words);
+                break;
+            case "mouse":
+                Input.pointAt(new Vector2(number(words, 1, 0), number(words, 2, 0)));
+                Engine.step();
+                break;
+            case "press":
+                string whole = string.Join(" ", words, 1, words.Length - 1);
+                if (GameObject.Find(whole) != null || words.Length < 3)
+                {
+                    press(whole, null);
+                }
+                else
+                {
+                    press(string.Join(" ", words, 1, words.Length - 2), words[words.Length - 1]);
+                }
+                Engine.step();
+                break;
+            case "seed":
+                UnityEngine.Random.InitState((int)number(words, 1, 0));
+                break;
+            default:
+                Console.WriteLine("unknown command: " + words[0]);
+                return false;
+        }
+        return true;
+    }
+
+    private static float number(string[] words, int index, float otherwise)
+    {
+        return words.Length > index ? float.Parse(words[index], CultureInfo.InvariantCulture) : otherwise;
+    }
+
+    // Holds a key or button for S seconds, or one frame, then lets go for a frame.
+    private static void hold(string name, string[] words)
+    {
+        int at = name == words[0] ? 1 : 2;
+        Input.setHeld(name, true);
+        if (words.Length > at)
+        {
+            Engine.run(number(words, at, 0));
+        }
+        else
+        {
+            Engine.step();
+        }
+        Input.setHeld(name, false);
+        Engine.step();
+    }
+
+    // The UI control of that name: a button runs what the scene wires to it; a slider, dropdown or
+    // toggle takes the value and runs its handler.
+    public static void press(string name, string value)
+    {
+        GameObject control = GameObject.Find(name);
+        if (control == null)
+        {
+            Console.WriteLine("no active control named " + name);
+            return;
+        }
+        if (control.GetComponent<Button>() != null)
+        {
+            control.GetComponent<Button>().onClick.Invoke();
+        }
+        else if (control.GetComponent<Slider>() != null)
+        {
+            control.GetComponent<Slider>().value = float.Parse(value, CultureInfo.InvariantCulture);
+        }
+        else if (control.GetComponent<Dropdown>() != null)
+        {
+            control.GetComponent<Dropdown>().value = int.Parse(value);
+        }
+        else if (control.GetComponent<Toggle>() != null)
+        {
+            control.GetComponent<Toggle>().isOn = value == "1" || value == "true" || value == "on";
+        }
+    }
+
+    // One line: the scene, the time, every active UI text, the cursor, the player and LevelInfo.
+    public static string screen()
+    {
+        List<string> parts = new List<string>();
+        parts.Add("[" + UnityEngine.SceneManagement.SceneManager.GetActiveScene().name + " t=" + Time.time.ToString("0.00", CultureInfo.InvariantCulture) + "]");
+        List<string> texts = new List<string>();
+        foreach (Text text in UnityEngine.Object.FindObjectsOfType<Text>())
+        {
+            if (text.text.Length > 0)
+            {
+                texts.Add(text.text);
+            }
+        }
+        foreach (Dropdown dropdown in UnityEngine.Object.FindObjectsOfType<Dropdown>())
+        {
+            texts.Add(dropdown.name + ": " + dropdown.shownValue);
+        }
+        if (texts.Count > 0)
+        {
+            parts.Add("\"" + string.Join("\" \"", texts) + "\"");
+        }
+        foreach (KeyValuePair<Rect, Texture> drawn in GUI.drawn)
+        {
+            parts.Add("cursor " + drawn.Value.name + " at " + drawn.Key.center);
+        }
+        GameObject player = GameObject.FindGameObjectWithTag("Player");
+        if (player != null)
+        {
+            parts.Add("player " + (Vector2)player.transform.position);
+        }
+        if (LevelInfo.Instance != null)
+        {
+            LevelInfo info = LevelInfo.Instance;
+            parts.Add("floor " + info.getFloor() + " health " + info.getPlayerHealth() + "/" + info.getMaxPlayerHealth() + " force " + info.getForceBar().ToString("0", CultureInfo.InvariantCulture));
+        }
+        return string.Join(" ", parts);
+    }
+}
