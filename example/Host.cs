@@ -15,7 +15,7 @@ public static class Host
         Engine.addScene("Menu", MenuScenes.menu);
         Engine.addScene("Opening", MenuScenes.opening);
         Engine.addScene("Tutorial", () => { });
-        Engine.addScene("Tempel Dungeon", () => { });
+        Engine.addScene("Tempel Dungeon", DungeonScene.build);
         Engine.addScene("Death", MenuScenes.death);
         Engine.addScene("Tempel Miniboss", () => { });
         Engine.loadScene(scene);

@@ -19,6 +19,7 @@ namespace UnityEngine.Tilemaps
     {
         public Color color = Color.white;
         private Dictionary<Vector3Int, Tile> tiles = new Dictionary<Vector3Int, Tile>();
+        [System.NonSerialized] private BoundsInt? bounds;
 
         internal IEnumerable<KeyValuePair<Vector3Int, Tile>> allTiles
         {
@@ -28,6 +29,7 @@ namespace UnityEngine.Tilemaps
         public void SetTile(Vector3Int position, Tile tile)
         {
             position.z = 0;
+            bounds = null;
             if (tile == null)
             {
                 tiles.Remove(position);
@@ -47,6 +49,7 @@ namespace UnityEngine.Tilemaps
         public void ClearAllTiles()
         {
             tiles.Clear();
+            bounds = null;
         }
 
         public Vector3Int WorldToCell(Vector3 position)
@@ -66,6 +69,10 @@ namespace UnityEngine.Tilemaps
         {
             get
             {
+                if (bounds.HasValue)
+                {
+                    return bounds.Value;
+                }
                 if (tiles.Count == 0)
                 {
                     return new BoundsInt(new Vector3Int(0, 0, 0), new Vector3Int(0, 0, 1));
@@ -78,7 +85,8 @@ namespace UnityEngine.Tilemaps
                     xMax = Mathf.Max(xMax, p.x);
                     yMax = Mathf.Max(yMax, p.y);
                 }
-                return new BoundsInt(new Vector3Int(xMin, yMin, 0), new Vector3Int(xMax - xMin + 1, yMax - yMin + 1, 1));
+                bounds = new BoundsInt(new Vector3Int(xMin, yMin, 0), new Vector3Int(xMax - xMin + 1, yMax - yMin + 1, 1));
+                return bounds.Value;
             }
         }
     }

@@ -56,6 +56,7 @@ namespace UnityEngine
         {
             Vector3 world = position;
             float worldAngle = angle;
+            Vector3 worldScale = lossyScale;
             if (parentTransform != null)
             {
                 parentTransform.children.Remove(this);
@@ -71,6 +72,8 @@ namespace UnityEngine
             }
             if (worldPositionStays)
             {
+                Vector3 p = newParent == null ? new Vector3(1, 1, 1) : newParent.lossyScale;
+                scale = new Vector3(p.x == 0 ? 0 : worldScale.x / p.x, p.y == 0 ? 0 : worldScale.y / p.y, p.z == 0 ? 0 : worldScale.z / p.z);
                 position = world;
                 angle = worldAngle;
             }
