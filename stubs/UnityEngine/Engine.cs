@@ -19,6 +19,7 @@ namespace UnityEngine
 
         internal static bool building;
         private static readonly List<GameObject> objects = new List<GameObject>();
+        private static readonly List<GameObject> prefabs = new List<GameObject>();
         private static readonly List<Component> components = new List<Component>();
         private static readonly List<KeyValuePair<string, Action>> scenes = new List<KeyValuePair<string, Action>>();
         private static int activeScene = -1;
@@ -42,6 +43,11 @@ namespace UnityEngine
             {
                 destroyNow(go);
             }
+            foreach (GameObject go in prefabs)
+            {
+                destroyNow(go);
+            }
+            prefabs.Clear();
             objects.Clear();
             components.Clear();
             scenes.Clear();
@@ -249,6 +255,7 @@ namespace UnityEngine
         {
             go.isPrefab = true;
             objects.Remove(go);
+            prefabs.Add(go);
             foreach (Component c in go.components)
             {
                 components.Remove(c);

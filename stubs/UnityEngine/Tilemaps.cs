@@ -21,11 +21,6 @@ namespace UnityEngine.Tilemaps
         private Dictionary<Vector3Int, Tile> tiles = new Dictionary<Vector3Int, Tile>();
         [System.NonSerialized] private BoundsInt? bounds;
 
-        internal IEnumerable<KeyValuePair<Vector3Int, Tile>> allTiles
-        {
-            get { return tiles; }
-        }
-
         public void SetTile(Vector3Int position, Tile tile)
         {
             position.z = 0;
