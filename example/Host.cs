@@ -80,12 +80,24 @@ public static class Host
         return words.Length > index ? float.Parse(words[index], CultureInfo.InvariantCulture) : otherwise;
     }
 
-    // Holds a key or button for S seconds, or one frame, then lets go for a frame.
+    // Holds a key or button for S seconds, or one frame, then lets go for a frame; a click or
+    // rclick given X Y too drags the mouse there meanwhile.
     private static void hold(string name, string[] words)
     {
-        int at = name == words[0] ? 1 : 2;
+        int at = words[0] == "key" ? 2 : 1;
         Input.setHeld(name, true);
-        if (words.Length > at)
+        if (words.Length > at + 2)
+        {
+            Vector2 from = Camera.main.ScreenToWorldPoint(Input.mousePosition);
+            Vector2 to = new Vector2(number(words, at + 1, 0), number(words, at + 2, 0));
+            int frames = Mathf.Max(1, Mathf.RoundToInt(number(words, at, 0) / Engine.frameTime));
+            for (int i = 1; i <= frames && !quit; i++)
+            {
+                Input.pointAt(Vector2.Lerp(from, to, (float)i / frames));
+                Engine.step();
+            }
+        }
+        else if (words.Length > at)
         {
             Engine.run(number(words, at, 0));
         }

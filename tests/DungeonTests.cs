@@ -6,18 +6,6 @@ using Xunit;
 
 public class DungeonTests
 {
-    // seed 4 lays the start room at the origin with a straight corridor west into a room 16 wide at x = -21
-    public static void enterWestRoom()
-    {
-        Play.start("Tempel Dungeon");
-        Play.input("seed 4", "wait 3", "mouse -20 0.5", "key W 0.12", "key A 4.2");
-    }
-
-    public static RoomManager roomAt(float x, float y)
-    {
-        return Object.FindObjectsOfType<RoomManager>().Single(r => (Vector2)r.transform.position == new Vector2(x, y));
-    }
-
     private static bool walkable(Vector2 point)
     {
         bool floor = false;
@@ -109,8 +97,8 @@ public class DungeonTests
     [Fact]
     public void walkingIntoANewRoomLocksItAndSpawnsItsFightUntilItsEnemiesAreGone()
     {
-        enterWestRoom();
-        RoomManager room = roomAt(-21, 0);
+        Play.enterWestRoom();
+        RoomManager room = Play.roomAt(-21, 0);
         Assert.Equal("ACTIVE", room.getState());
         Assert.True(GameObject.Find("hero1").GetComponent<PlayerController>().getIsFighting());
         Door[] doors = room.GetComponentsInChildren(typeof(Door)).Cast<Door>().ToArray();

@@ -44,9 +44,18 @@ namespace UnityEngine
         private static Vector2? mouseWorld;
         private static Vector3 mouseScreen;
 
+        // where the main camera shows the world point the host points at, or the pixel it points at
         public static Vector3 mousePosition
         {
-            get { return mouseScreen; }
+            get
+            {
+                Camera cam = Camera.main;
+                if (mouseWorld.HasValue)
+                {
+                    return cam != null ? cam.WorldToScreenPoint(mouseWorld.Value) : (Vector3)mouseWorld.Value;
+                }
+                return mouseScreen;
+            }
         }
 
         internal static void reset()
@@ -71,7 +80,7 @@ namespace UnityEngine
             }
         }
 
-        // The host points the mouse at a point of the world; each frame it stands where the main camera shows that point.
+        // The host points the mouse at a point of the world.
         public static void pointAt(Vector2 world)
         {
             mouseWorld = world;
@@ -90,11 +99,6 @@ namespace UnityEngine
             heldLastFrame.UnionWith(heldThisFrame);
             heldThisFrame.Clear();
             heldThisFrame.UnionWith(held);
-            Camera cam = Camera.main;
-            if (mouseWorld.HasValue)
-            {
-                mouseScreen = cam != null ? cam.WorldToScreenPoint(mouseWorld.Value) : (Vector3)mouseWorld.Value;
-            }
         }
 
         public static bool GetKey(KeyCode key) { return heldThisFrame.Contains(key.ToString()); }
