@@ -306,23 +306,18 @@ namespace UnityEngine
             }
         }
 
+        // by name, or by a path "a/b" from any object named a
         public static GameObject Find(string name)
         {
+            string[] parts = name.Split(new[] { '/' }, 2);
             foreach (GameObject go in Engine.liveObjects())
             {
-                if (go.activeInHierarchy)
+                if (go.activeInHierarchy && go.name == parts[0])
                 {
-                    if (go.name == name && !name.Contains("/"))
+                    Transform t = parts.Length == 1 ? go.transform : go.transform.Find(parts[1]);
+                    if (t != null && t.gameObject.activeInHierarchy)
                     {
-                        return go;
-                    }
-                    if (name.Contains("/") && go.transform.parent == null && name.StartsWith(go.name + "/"))
-                    {
-                        Transform t = go.transform.Find(name.Substring(go.name.Length + 1));
-                        if (t != null && t.gameObject.activeInHierarchy)
-                        {
-                            return t.gameObject;
-                        }
+                        return t.gameObject;
                     }
                 }
             }
