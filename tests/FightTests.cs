@@ -23,7 +23,7 @@ public class FightTests
     }
 
     // the fight in the west room, with the enemies and objects it spawned cleared away
-    private static Transform quietFight()
+    public static Transform quietFight()
     {
         Play.enterWestRoom();
         Transform ground = Play.roomAt(-21, 0).transform.Find("BattleGround");
@@ -35,25 +35,23 @@ public class FightTests
         return ground;
     }
 
-    private static GameObject spawn(GameObject prefab, Transform ground, float x, float y)
+    public static GameObject spawn(GameObject prefab, Transform ground, float x, float y)
     {
         GameObject go = Object.Instantiate(prefab, new Vector3(x, y, 0), Quaternion.identity);
         go.transform.SetParent(ground);
         return go;
     }
 
-    // the pooled bullets of that tag that came out, frame by frame, over the seconds given
-    private static List<int> shots(string tag, float seconds)
+    // the bullets of that tag that the pool handed out, frame by frame, over the seconds given
+    public static List<int> shots(string tag, float seconds)
     {
         List<int> perFrame = new List<int>();
-        List<GameObject> pool = BulletPool.Instance.poolDict.Values.SelectMany(q => q).Where(b => b.CompareTag(tag)).ToList();
-        Dictionary<GameObject, Vector3> last = pool.ToDictionary(b => b, b => b.transform.position);
+        List<Queue<GameObject>> pools = BulletPool.Instance.poolDict.Values.Where(q => q.Peek().CompareTag(tag)).ToList();
         for (int i = 0; i < seconds / Engine.frameTime; i++)
         {
-            Dictionary<GameObject, bool> wasActive = pool.ToDictionary(b => b, b => b.activeSelf);
+            List<GameObject> heads = pools.Select(q => q.Peek()).ToList();
             Engine.step();
-            perFrame.Add(pool.Count(b => b.activeSelf && (!wasActive[b] || (b.transform.position - last[b]).magnitude > 1)));
-            last = pool.ToDictionary(b => b, b => b.transform.position);
+            perFrame.Add(pools.Select((q, p) => (q.Count - q.ToList().IndexOf(heads[p])) % q.Count).Sum());
         }
         return perFrame;
     }
