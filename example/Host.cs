@@ -17,7 +17,7 @@ public static class Host
         Engine.addScene("Tutorial", () => { });
         Engine.addScene("Tempel Dungeon", DungeonScene.build);
         Engine.addScene("Death", MenuScenes.death);
-        Engine.addScene("Tempel Miniboss", () => { });
+        Engine.addScene("Tempel Miniboss", MinibossScene.build);
         Engine.loadScene(scene);
     }
 
@@ -154,6 +154,10 @@ public static class Host
         {
             texts.Add(dropdown.name + ": " + dropdown.shownValue);
         }
+        foreach (Slider slider in UnityEngine.Object.FindObjectsOfType<Slider>())
+        {
+            texts.Add(slider.name + ": " + slider.value + "/" + slider.maxValue);
+        }
         if (texts.Count > 0)
         {
             parts.Add("\"" + string.Join("\" \"", texts) + "\"");
@@ -161,6 +165,11 @@ public static class Host
         foreach (KeyValuePair<Rect, Texture> drawn in GUI.drawn)
         {
             parts.Add("cursor " + drawn.Value.name + " at " + drawn.Key.center);
+        }
+        GameObject boss = GameObject.FindGameObjectWithTag("Boss");
+        if (boss != null)
+        {
+            parts.Add("boss " + (Vector2)boss.transform.position);
         }
         GameObject player = GameObject.FindGameObjectWithTag("Player");
         if (player != null)
