@@ -171,10 +171,10 @@ public static class DungeonScene
         Art.make("Bar", reload.transform, typeof(SpriteRenderer));
         reload.SetActive(false);
 
-        hero.AddComponent(controller).GetType().GetField("cam").SetValue(hero.GetComponent(controller), cam);
+        Art.set(hero.AddComponent(controller), "cam", cam);
         Abilities a = (Abilities)hero.AddComponent(abilities);
         a.cam = cam;
-        a.forceStrength = 500;
+        a.forceStrength = 100;
         Art.set(a, "abilityIcons", abilityIcons);
         Art.set(a, "blinkEffectPrefab", effect("BlinkEffect"));
         Art.set(a, "echoEffectPrefab", effect("EchoEffect"));
@@ -186,7 +186,7 @@ public static class DungeonScene
         return hero;
     }
 
-    private static GameObject enemy(string name, Type script, float difficulty)
+    public static GameObject enemyPrefab(string name, Type script, float difficulty)
     {
         GameObject enemy = Art.prefab(name, typeof(Rigidbody2D), typeof(CircleCollider2D), typeof(SpriteRenderer), typeof(Animator), script);
         enemy.tag = "Enemy";
@@ -209,10 +209,10 @@ public static class DungeonScene
     {
         return new[]
         {
-            enemy("Trooper", typeof(Trooper), 3), enemy("ShotgunTrooper", typeof(ShotgunTrooper), 5),
-            enemy("BurstTrooper", typeof(BurstTrooper), 5), enemy("AHPTrooper", typeof(AHPTrooper), 6),
-            enemy("BatonTrooper", typeof(BatonTrooper), 5), enemy("MinigunTrooper", typeof(MinigunTrooper), 10),
-            enemy("DualieTrooper", typeof(DualieTrooper), 10), enemy("StaffTrooper", typeof(StaffTrooper), 10),
+            enemyPrefab("Trooper", typeof(Trooper), 3), enemyPrefab("ShotgunTrooper", typeof(ShotgunTrooper), 5),
+            enemyPrefab("BurstTrooper", typeof(BurstTrooper), 5), enemyPrefab("AHPTrooper", typeof(AHPTrooper), 6),
+            enemyPrefab("BatonTrooper", typeof(BatonTrooper), 5), enemyPrefab("MinigunTrooper", typeof(MinigunTrooper), 10),
+            enemyPrefab("DualieTrooper", typeof(DualieTrooper), 10), enemyPrefab("StaffTrooper", typeof(StaffTrooper), 10),
         };
     }
 
@@ -291,6 +291,28 @@ public static class DungeonScene
         info.playerReloadSpeed = 1;
         info.maxRooms = 5;
         info.bossFloor = 4;
+    }
+
+    // walls round the rectangle from (x0, y0) to (x1, y1), floor inside, and open cells left as floor
+    public static Tilemap walled(GameObject go, int x0, int y0, int x1, int y1, params Vector3Int[] open)
+    {
+        Tilemap map = go.AddComponent<Tilemap>();
+        go.AddComponent<TilemapCollider2D>();
+        Tilemap minimap = Art.make("Minimap", go.transform, typeof(Tilemap)).GetComponent<Tilemap>();
+        for (int x = x0; x <= x1; x++)
+        {
+            for (int y = y0; y <= y1; y++)
+            {
+                Vector3Int cell = new Vector3Int(x, y, 0);
+                bool wall = (x == x0 || x == x1 || y == y0 || y == y1) && System.Array.IndexOf(open, cell) < 0;
+                map.SetTile(cell, wall ? wallTile : floorTile);
+                if (wall)
+                {
+                    minimap.SetTile(cell, minimapTile);
+                }
+            }
+        }
+        return map;
     }
 
     // the cells of a room of even width and height around its position; openings where its corridors start

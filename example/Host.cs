@@ -14,7 +14,7 @@ public static class Host
         Engine.reset();
         Engine.addScene("Menu", MenuScenes.menu);
         Engine.addScene("Opening", MenuScenes.opening);
-        Engine.addScene("Tutorial", () => { });
+        Engine.addScene("Tutorial", TutorialScene.build);
         Engine.addScene("Tempel Dungeon", DungeonScene.build);
         Engine.addScene("Death", MenuScenes.death);
         Engine.addScene("Tempel Miniboss", MinibossScene.build);
@@ -90,10 +90,10 @@ public static class Host
         {
             Vector2 from = Camera.main.ScreenToWorldPoint(Input.mousePosition);
             Vector2 to = new Vector2(number(words, at + 1, 0), number(words, at + 2, 0));
-            int frames = Mathf.Max(1, Mathf.RoundToInt(number(words, at, 0) / Engine.frameTime));
-            for (int i = 1; i <= frames && !quit; i++)
+            int frames = Mathf.Max(2, Mathf.RoundToInt(number(words, at, 0) / Engine.frameTime));
+            for (int i = 0; i < frames && !quit; i++)
             {
-                Input.pointAt(Vector2.Lerp(from, to, (float)i / frames));
+                Input.pointAt(Vector2.Lerp(from, to, (float)i / (frames - 1)));
                 Engine.step();
             }
         }

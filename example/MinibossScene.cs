@@ -6,28 +6,6 @@ using UnityEngine.UI;
 // that runs past y = 13, and the exit room beyond it, which shows once the player is in the corridor.
 public static class MinibossScene
 {
-    // walls round the rectangle from (x0, y0) to (x1, y1), floor inside, and open cells left as floor
-    private static Tilemap walled(GameObject go, int x0, int y0, int x1, int y1, params Vector3Int[] open)
-    {
-        Tilemap map = go.AddComponent<Tilemap>();
-        go.AddComponent<TilemapCollider2D>();
-        Tilemap minimap = Art.make("Minimap", go.transform, typeof(Tilemap)).GetComponent<Tilemap>();
-        for (int x = x0; x <= x1; x++)
-        {
-            for (int y = y0; y <= y1; y++)
-            {
-                Vector3Int cell = new Vector3Int(x, y, 0);
-                bool wall = (x == x0 || x == x1 || y == y0 || y == y1) && System.Array.IndexOf(open, cell) < 0;
-                map.SetTile(cell, wall ? DungeonScene.wallTile : DungeonScene.floorTile);
-                if (wall)
-                {
-                    minimap.SetTile(cell, DungeonScene.minimapTile);
-                }
-            }
-        }
-        return map;
-    }
-
     public static void build()
     {
         GameObject hero = DungeonScene.common(typeof(PlayerController), typeof(Abilities), typeof(Shooting), out GameObject grid);
@@ -49,18 +27,18 @@ public static class MinibossScene
 
         GameObject room = Art.make("Boss Room", grid.transform);
         room.tag = "Map";
-        walled(room, -10, -10, 9, 9, new Vector3Int(0, 9, 0));
+        DungeonScene.walled(room, -10, -10, 9, 9, new Vector3Int(0, 9, 0));
         Art.make("Filter", room.transform, typeof(SpriteRenderer)).transform.localScale = new Vector3(20, 20, 1);
         GameObject door = Art.at(Art.make("Door", room.transform, typeof(Door), typeof(SpriteRenderer), typeof(BoxCollider2D)), 0.5f, 9.5f);
         door.tag = "Door";
         GameObject corridor = Art.make("Corridor", grid.transform);
         corridor.tag = "Corridor";
-        walled(corridor, -1, 10, 1, 17, new Vector3Int(0, 10, 0), new Vector3Int(0, 17, 0));
+        DungeonScene.walled(corridor, -1, 10, 1, 17, new Vector3Int(0, 10, 0), new Vector3Int(0, 17, 0));
         GameObject unknown = Art.at(Art.make("Unknown", room.transform, typeof(SpriteRenderer)), 0.5f, 12);
         unknown.SetActive(false);
         GameObject exitRoom = Art.make("Exit Room", grid.transform);
         exitRoom.tag = "Map";
-        Tilemap exitMap = walled(exitRoom, -5, 18, 4, 25, new Vector3Int(0, 18, 0));
+        Tilemap exitMap = DungeonScene.walled(exitRoom, -5, 18, 4, 25, new Vector3Int(0, 18, 0));
         exitMap.SetTile(new Vector3Int(0, 22, 0), DungeonScene.exitTile);
         exitRoom.SetActive(false);
 

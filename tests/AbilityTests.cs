@@ -98,7 +98,7 @@ public class AbilityTests
         trooper.transform.SetParent(ground);
         Play.input("wait 0.1");
         LevelInfo.Instance.useForce(LevelInfo.Instance.getForceBar() - 1.5f);
-        Play.input("mouse -22.5 0.5", "rclick 0.2 -22.5 -2.5");
+        Play.input("mouse -22.5 0.5", "rclick 0.06 -22.5 -3.5");
         Assert.True(trooper.transform.position.y < 0.4f);
         Play.input("wait 1");
         Assert.Equal("st_hurt", trooper.GetComponent<Animator>().playing);

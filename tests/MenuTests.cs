@@ -93,7 +93,8 @@ public class MenuTests
         Assert.Equal("Tutorial", Play.scene);
         Assert.Equal(0, PlayerPrefs.GetInt("FIRSTTIME", 1));
 
-        Engine.loadScene("Opening");
+        Play.start("Opening");
+        PlayerPrefs.SetInt("FIRSTTIME", 0);
         Play.input("wait 20");
         Assert.Equal("Opening", Play.scene);
         Play.input("wait 4");

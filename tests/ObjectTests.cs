@@ -53,7 +53,7 @@ public class ObjectTests
     {
         Transform ground = FightTests.quietFight();
         GameObject barrel = FightTests.spawn(ground.GetComponent<BattleGround>().explBarrelPrefab, ground, -19.5f, -2.5f);
-        Play.input("wait 0.5", "mouse -19.5 -2.5", "rclick 0.1 -19.5 1");
+        Play.input("wait 0.5", "mouse -19.5 -2.5", "rclick 0.06 -19.5 2");
         Assert.True(barrel.activeSelf);
         Play.input("wait 1");
         Assert.True(barrel == null);

@@ -125,7 +125,7 @@ public class PlayerController : MonoBehaviour
         
     }
 
-    public void getHit()
+    public virtual void getHit()
     {
         if (!vanished)
         {

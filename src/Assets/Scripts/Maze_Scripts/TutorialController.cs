@@ -2,7 +2,7 @@ using System.Collections;
 using UnityEngine;
 
 // movement responsiveness control script
-public class TutorialController : MonoBehaviour {
+public class TutorialController : PlayerController {
     private float xMove;
     private float yMove;
     private Vector2 mousePos;
@@ -98,7 +98,7 @@ public class TutorialController : MonoBehaviour {
 
     }
     // the rest of these methods handles the teleport and echo abilities
-    public void getHit() {
+    public override void getHit() {
         if (!vanished) {
             levelInfo.takeDamage();
         }

@@ -695,6 +695,6 @@ public class TutorialManager : LevelInfo
 		Destroy(TutInstance);
 		Destroy(LevelInfo.Instance);
 		Destroy(TextManager.Instance);
-		Destroy(this);
+		Destroy(gameObject);
 	}
 }
