@@ -165,7 +165,7 @@ public static class DungeonScene
         hero.tag = "Player";
         hero.GetComponent<CircleCollider2D>().radius = 0.3f;
         hero.GetComponent<SpriteRenderer>().sprite = Art.sprite("hero");
-        GameObject fire = Art.at(Art.make("FireObject", hero.transform), 0, 0.4f);
+        GameObject fire = Art.at(Art.make("FireObject", hero.transform), 0, 0.5f);
         Art.make("Weapon", fire.transform, typeof(Weapon), typeof(Animator), typeof(SpriteRenderer));
         GameObject reload = Art.at(Art.make("Reload Bar", hero.transform, typeof(SpriteRenderer)), 0, 0.8f);
         Art.make("Bar", reload.transform, typeof(SpriteRenderer));

@@ -71,7 +71,7 @@ public class DungeonTests
         Assert.Equal(0, player.position.y, 3);
         Transform fire = player.Find("FireObject");
         Assert.Equal(90, fire.eulerAngles.z, 1);
-        Assert.Equal(-0.4f, fire.position.x - player.position.x, 2);
+        Assert.Equal(-0.5f, fire.position.x - player.position.x, 2);
         Vector3 cameraPos = GameObject.Find("CameraPos").transform.position;
         Assert.Equal(player.position.x - 2, cameraPos.x, 2);
 

@@ -98,7 +98,7 @@ public class FloorTests
         AudioSource laser = Object.FindObjectsOfType<AudioSource>().Single(s => s.clip.name == "laser");
         Assert.Equal(0.5f, laser.volume, 3);
         Assert.Equal(1, laser.pitch);
-        Assert.True(new Vector2(0.4f, 0) == (Vector2)laser.transform.position);
+        Assert.True(new Vector2(0.5f, 0) == (Vector2)laser.transform.position);
         Play.input("wait 0.3");
         Assert.True(laser == null);
 
