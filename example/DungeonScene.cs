@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Cinemachine;
 using UnityEngine;
 using UnityEngine.Experimental.Rendering.Universal;
@@ -15,7 +16,7 @@ public static class DungeonScene
 
     private static Tile tile(string name, Tile.ColliderType collider)
     {
-        return new Tile { name = name, colliderType = collider, sprite = Art.sprite(name) };
+        return new Tile { name = name, colliderType = collider };
     }
 
     public static void tiles()
@@ -316,27 +317,11 @@ public static class DungeonScene
     }
 
     // the cells of a room of even width and height around its position; openings where its corridors start
-    public static Tilemap roomTiles(GameObject room, int w, int h, bool[] openings)
+    private static void roomTiles(GameObject room, int w, int h, bool[] openings)
     {
-        Tilemap map = room.AddComponent<Tilemap>();
-        room.AddComponent<TilemapCollider2D>();
+        Vector3Int[] cells = { new Vector3Int(-w / 2, 0, 0), new Vector3Int(0, h / 2 - 1, 0), new Vector3Int(w / 2 - 1, 0, 0), new Vector3Int(0, -h / 2, 0) };
+        walled(room, -w / 2, -h / 2, w / 2 - 1, h / 2 - 1, cells.Where((cell, dir) => openings[dir]).ToArray());
         room.tag = "Map";
-        Tilemap minimap = Art.make("Minimap", room.transform, typeof(Tilemap)).GetComponent<Tilemap>();
-        for (int x = -w / 2; x < w / 2; x++)
-        {
-            for (int y = -h / 2; y < h / 2; y++)
-            {
-                bool wall = x == -w / 2 || x == w / 2 - 1 || y == -h / 2 || y == h / 2 - 1;
-                bool opening = (openings[0] && x == -w / 2 && y == 0) || (openings[1] && x == 0 && y == h / 2 - 1)
-                    || (openings[2] && x == w / 2 - 1 && y == 0) || (openings[3] && x == 0 && y == -h / 2);
-                map.SetTile(new Vector3Int(x, y, 0), wall && !opening ? wallTile : floorTile);
-                if (wall && !opening)
-                {
-                    minimap.SetTile(new Vector3Int(x, y, 0), minimapTile);
-                }
-            }
-        }
-        return map;
     }
 
     public static GameObject filter(Transform parent, float x, float y, float w, float h, Type script)
@@ -414,6 +399,18 @@ public static class DungeonScene
         Art.set(templates, "wallTileDR", wallDR);
         Art.set(templates, "floorTile", floorTile);
         Art.set(templates, "minimapTile", minimapTile);
+    }
+
+    // the dialogue box and its TextManager, for the tutorial and the miniboss floor
+    public static void textManager(Transform canvas)
+    {
+        GameObject textBox = Art.make("TextBox", canvas, typeof(Image));
+        Art.text("Text", textBox.transform, "");
+        textBox.SetActive(false);
+        TextManager text = Art.make("TextManager", null, typeof(TextManager)).GetComponent<TextManager>();
+        text.textBox = textBox;
+        text.newTextTime = 2;
+        text.letterSpeed = 40;
     }
 
     // what every game scene has: sound, bullets, pathfinding, cameras, the grid and the HUD, and the player

@@ -15,13 +15,7 @@ public static class MinibossScene
         DungeonScene.values(info.GetComponent<LevelInfo>());
 
         GameObject canvas = GameObject.Find("Canvas");
-        GameObject textBox = Art.make("TextBox", canvas.transform, typeof(Image));
-        Art.text("Text", textBox.transform, "");
-        textBox.SetActive(false);
-        TextManager text = Art.make("TextManager", null, typeof(TextManager)).GetComponent<TextManager>();
-        text.textBox = textBox;
-        text.newTextTime = 2;
-        text.letterSpeed = 40;
+        DungeonScene.textManager(canvas.transform);
         Slider health = Art.make("Boss Health", canvas.transform, typeof(Slider)).GetComponent<Slider>();
         health.maxValue = 50;
 

@@ -62,13 +62,7 @@ public static class TutorialScene
         {
             icon.gameObject.SetActive(false);
         }
-        GameObject textBox = Art.make("TextBox", canvas.transform, typeof(Image));
-        Art.text("Text", textBox.transform, "");
-        textBox.SetActive(false);
-        TextManager text = Art.make("TextManager", null, typeof(TextManager)).GetComponent<TextManager>();
-        text.textBox = textBox;
-        text.newTextTime = 2;
-        text.letterSpeed = 40;
+        DungeonScene.textManager(canvas.transform);
 
         Transform g = grid.transform;
         GameObject start = area(g, "Start Room", -5, -4, 4, 3, -1, new[] { cell(4, 0), cell(-5, 0) }, cell(-5, 0));

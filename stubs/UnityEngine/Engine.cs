@@ -71,11 +71,6 @@ namespace UnityEngine
             scenes.Add(new KeyValuePair<string, Action>(name, builder));
         }
 
-        internal static int sceneCount
-        {
-            get { return scenes.Count; }
-        }
-
         internal static int activeSceneIndex
         {
             get { return activeScene; }

@@ -16,17 +16,11 @@ namespace UnityEngine
         public Collider2D collider;
         public float distance;
         public Vector2 point;
-
-        public static implicit operator bool(RaycastHit2D hit)
-        {
-            return hit.collider != null;
-        }
     }
 
     public class Collision2D
     {
         public GameObject gameObject;
-        public Collider2D collider;
         public Vector2 relativeVelocity;
     }
 
@@ -588,8 +582,8 @@ namespace UnityEngine
                     {
                         Rigidbody2D otherBody = other.attachedRigidbody;
                         Vector2 otherVelocity = otherBody != null ? otherBody.velocity : Vector2.zero;
-                        collisions.Add(new KeyValuePair<Collision2D, GameObject>(new Collision2D { gameObject = other.gameObject, collider = other, relativeVelocity = velocity - otherVelocity }, body.gameObject));
-                        collisions.Add(new KeyValuePair<Collision2D, GameObject>(new Collision2D { gameObject = body.gameObject, collider = own[0], relativeVelocity = otherVelocity - velocity }, other.gameObject));
+                        collisions.Add(new KeyValuePair<Collision2D, GameObject>(new Collision2D { gameObject = other.gameObject, relativeVelocity = velocity - otherVelocity }, body.gameObject));
+                        collisions.Add(new KeyValuePair<Collision2D, GameObject>(new Collision2D { gameObject = body.gameObject, relativeVelocity = otherVelocity - velocity }, other.gameObject));
                     }
                 }
             }

@@ -6,27 +6,22 @@ namespace UnityEngine
 {
     public class Texture : Object
     {
-        public int width;
-        public int height;
     }
 
     public class Texture2D : Texture
     {
         public Texture2D(int width, int height)
         {
-            this.width = width;
-            this.height = height;
         }
     }
 
     public class Sprite : Object
     {
-        public Texture2D texture { get; private set; }
         public Rect rect { get; private set; }
 
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
         {
-            return new Sprite { texture = texture, rect = rect, name = texture.name };
+            return new Sprite { rect = rect, name = texture.name };
         }
     }
 
@@ -41,7 +36,7 @@ namespace UnityEngine
 
     public enum TextAnchor
     {
-        MiddleLeft, MiddleCenter
+        MiddleLeft
     }
 
     public class MaterialPropertyBlock
@@ -84,11 +79,6 @@ namespace UnityEngine
         public void SetFloat(string name, float value)
         {
             floats[name] = value;
-        }
-
-        public float GetFloat(string name)
-        {
-            return floats.TryGetValue(name, out float v) ? v : 0;
         }
 
         public void Play(string stateName)
@@ -158,7 +148,7 @@ namespace UnityEngine
 
     public enum AudioRolloffMode
     {
-        Logarithmic, Linear, Custom
+        Logarithmic, Linear
     }
 
     public class AudioSource : Behaviour

@@ -33,7 +33,7 @@ namespace UnityEngine
 
     public enum KeyCode
     {
-        None, A, D, F, I, P, Q, R, S, W, Alpha1, Escape, UpArrow, DownArrow, LeftArrow, RightArrow, Space, Return
+        None, A, D, F, I, P, Q, R, S, W, Alpha1, Escape, UpArrow, DownArrow, LeftArrow, RightArrow
     }
 
     public static class Input
@@ -42,9 +42,8 @@ namespace UnityEngine
         private static readonly HashSet<string> heldLastFrame = new HashSet<string>();
         private static readonly HashSet<string> heldThisFrame = new HashSet<string>();
         private static Vector2? mouseWorld;
-        private static Vector3 mouseScreen;
 
-        // where the main camera shows the world point the host points at, or the pixel it points at
+        // where the main camera shows the world point the host points at
         public static Vector3 mousePosition
         {
             get
@@ -54,7 +53,7 @@ namespace UnityEngine
                 {
                     return cam != null ? cam.WorldToScreenPoint(mouseWorld.Value) : (Vector3)mouseWorld.Value;
                 }
-                return mouseScreen;
+                return Vector3.zero;
             }
         }
 
@@ -64,7 +63,6 @@ namespace UnityEngine
             heldLastFrame.Clear();
             heldThisFrame.Clear();
             mouseWorld = null;
-            mouseScreen = Vector3.zero;
         }
 
         // The host holds or lets go of a key, or of the buttons "Fire1" (left mouse) and "Fire2" (right mouse).
@@ -86,13 +84,6 @@ namespace UnityEngine
             mouseWorld = world;
         }
 
-        // ... or at a pixel of the screen.
-        public static void pointAtScreen(Vector2 screen)
-        {
-            mouseWorld = null;
-            mouseScreen = screen;
-        }
-
         internal static void beginFrame()
         {
             heldLastFrame.Clear();
@@ -103,7 +94,6 @@ namespace UnityEngine
 
         public static bool GetKey(KeyCode key) { return heldThisFrame.Contains(key.ToString()); }
         public static bool GetKeyDown(KeyCode key) { return down(key.ToString()); }
-        public static bool GetKeyUp(KeyCode key) { return up(key.ToString()); }
         public static bool GetButton(string button) { return heldThisFrame.Contains(button); }
         public static bool GetButtonDown(string button) { return down(button); }
         public static bool GetButtonUp(string button) { return up(button); }

@@ -11,7 +11,6 @@ namespace UnityEngine.Tilemaps
             None, Sprite, Grid
         }
 
-        public Sprite sprite;
         public ColliderType colliderType;
     }
 
