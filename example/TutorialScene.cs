@@ -3,9 +3,10 @@ using UnityEngine;
 using UnityEngine.UI;
 
 // The "Tutorial" builder, laid out for TutorialManager's phase checks: the start room around x = 0,
-// the first corridor from x = 5.67, room 1 from x = 10 to 28, room 2 from x = 29 to 43 with its crates
-// near x = 35 and the exploding barrel up top, the long corridor with a wall to blink through, room 3
-// from x = 72 to 83, and west of the start room the office with the exit.
+// the first corridor from x = 5.67 with room 1's west door in it, room 1 from x = 10 to 28, room 2
+// from x = 29 to 43 with its crates near x = 35 and the exploding barrel up top, the long corridor
+// with a wall to blink through, room 3 from x = 72 to 83, and west of the start room the office with
+// the exit.
 public static class TutorialScene
 {
     private static readonly List<GameObject> doors = new List<GameObject>();
@@ -67,7 +68,7 @@ public static class TutorialScene
         Transform g = grid.transform;
         GameObject start = area(g, "Start Room", -5, -4, 4, 3, -1, new[] { cell(4, 0), cell(-5, 0) }, cell(-5, 0));
         area(g, "Corridor 1", 5, -1, 9, 1, 2, new[] { cell(5, 0), cell(9, 0) });
-        GameObject room1 = area(g, "Room 1", 10, -6, 27, 5, -1, new[] { cell(10, 0), cell(27, 0) }, cell(10, 0), cell(27, 0));
+        GameObject room1 = area(g, "Room 1", 10, -6, 27, 5, -1, new[] { cell(10, 0), cell(27, 0) }, cell(8, 0), cell(27, 0));
         area(g, "Corridor 2", 28, -1, 28, 1, 2, new[] { cell(28, 0) });
         GameObject room2 = area(g, "Room 2", 29, -5, 42, 5, -1, new[] { cell(29, 0), cell(42, 0) }, cell(29, 0));
         GameObject corridor3 = area(g, "Corridor 3", 43, -1, 71, 1, 2, new[] { cell(43, 0), cell(71, 0) });

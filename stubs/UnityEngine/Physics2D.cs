@@ -453,10 +453,11 @@ namespace UnityEngine
             return all.FindAll(c => !c.isTrigger && c.attachedRigidbody == body);
         }
 
-        // the pieces of solid colliders of other bodies or none that the body's solids overlap
-        private static HashSet<(Collider2D, long)> blockers(List<Collider2D> own, List<Collider2D> others)
+        // the pieces of solid colliders of other bodies or none that the body's solids overlap, with how far
+        // their centres are from the body's
+        private static Dictionary<(Collider2D, long), float> blockers(List<Collider2D> own, List<Collider2D> others)
         {
-            HashSet<(Collider2D, long)> found = new HashSet<(Collider2D, long)>();
+            Dictionary<(Collider2D, long), float> found = new Dictionary<(Collider2D, long), float>();
             foreach (Collider2D mine in own)
             {
                 Shape m = mine.bounds;
@@ -466,7 +467,7 @@ namespace UnityEngine
                     {
                         if (s.overlaps(m))
                         {
-                            found.Add((other, s.key));
+                            found[(other, s.key)] = (s.center - m.center).magnitude;
                         }
                     }
                 }
@@ -474,39 +475,42 @@ namespace UnityEngine
             return found;
         }
 
-        // moves the body along one axis, stopping where it would enter a solid it was not in
-        private static List<Collider2D> moveAxis(Rigidbody2D body, Vector2 delta, List<Collider2D> own, List<Collider2D> others)
+        // what the body would run into: a solid it did not overlap, or one it overlapped and would go deeper into
+        private static List<Collider2D> blocking(Dictionary<(Collider2D, long), float> before, Dictionary<(Collider2D, long), float> after)
         {
             List<Collider2D> hit = new List<Collider2D>();
+            foreach (KeyValuePair<(Collider2D, long), float> piece in after)
+            {
+                if ((!before.TryGetValue(piece.Key, out float was) || piece.Value < was - 1e-5f) && !hit.Contains(piece.Key.Item1))
+                {
+                    hit.Add(piece.Key.Item1);
+                }
+            }
+            return hit;
+        }
+
+        // moves the body along one axis, stopping where it would run into a solid
+        private static List<Collider2D> moveAxis(Rigidbody2D body, Vector2 delta, List<Collider2D> own, List<Collider2D> others)
+        {
             if (delta == Vector2.zero)
             {
-                return hit;
+                return new List<Collider2D>();
             }
             Transform t = body.transform;
             Vector3 start = t.position;
-            HashSet<(Collider2D, long)> before = blockers(own, others);
+            Dictionary<(Collider2D, long), float> before = blockers(own, others);
             t.position = start + (Vector3)delta;
-            HashSet<(Collider2D, long)> after = blockers(own, others);
-            after.ExceptWith(before);
-            if (after.Count == 0)
+            List<Collider2D> hit = blocking(before, blockers(own, others));
+            if (hit.Count == 0)
             {
                 return hit;
-            }
-            foreach ((Collider2D c, long key) in after)
-            {
-                if (!hit.Contains(c))
-                {
-                    hit.Add(c);
-                }
             }
             float lo = 0, hi = 1;
             for (int i = 0; i < 10; i++)
             {
                 float mid = (lo + hi) / 2;
                 t.position = start + (Vector3)(delta * mid);
-                HashSet<(Collider2D, long)> now = blockers(own, others);
-                now.ExceptWith(before);
-                if (now.Count == 0)
+                if (blocking(before, blockers(own, others)).Count == 0)
                 {
                     lo = mid;
                 }
