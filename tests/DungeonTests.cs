@@ -110,7 +110,8 @@ public class DungeonTests
 
         Vector3 player = GameObject.Find("hero1").transform.position;
         Play.input("wait 4");
-        Assert.All(enemies, e => Assert.True((e.transform.position - player).magnitude < 2.5f));
+        // the baton trooper patrols until it sees the player
+        Assert.All(enemies.Where(e => !(e is BatonTrooper)), e => Assert.True((e.transform.position - player).magnitude < 2.5f));
         foreach (Enemy e in enemies)
         {
             e.getHit(20, true);

@@ -67,4 +67,17 @@ public class EnemyTests
             Assert.True((melee.transform.position - GameObject.Find("hero1").transform.position).magnitude < 1);
         }
     }
+
+    [Fact]
+    public void anEnemyPushesTheCaseOnItsPathAsideToReachThePlayer()
+    {
+        Transform ground = FightTests.quietFight();
+        GameObject box = FightTests.spawn(LevelInfo.Instance.barrelPrefabs[1], ground, -19.5f, 0.5f);
+        Enemy staff = FightTests.spawn(LevelInfo.Instance.getEnemyPrefabs().Single(p => p.name == "StaffTrooper"), ground, -22.5f, 0.5f).GetComponent<Enemy>();
+        Play.input("key S 0.3", "wait 6");
+        Assert.True(box.transform.position.x > -18);
+        Assert.True(LevelInfo.Instance.getPlayerHealth() < LevelInfo.Instance.getMaxPlayerHealth());
+        Assert.True((staff.transform.position - GameObject.Find("hero1").transform.position).magnitude < 1);
+        Play.noExceptionLogged();
+    }
 }

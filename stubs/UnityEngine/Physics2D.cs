@@ -1,6 +1,7 @@
 // Part of the plain stand-in of Unity (see README): 2D physics, plain. Axis-aligned circles and boxes and
-// tilemap cells, no rotation, no bounce, no friction. Bodies move by their velocity and stop at solid
-// colliders; triggers and contacts send their messages; queries answer from the colliders as they stand.
+// tilemap cells, no rotation, no bounce, no friction. Bodies move by their velocity, push the bodies they run
+// into and stop at other solid colliders; triggers and contacts send their messages; queries answer from the
+// colliders as they stand.
 using System;
 using System.Collections.Generic;
 
@@ -523,6 +524,47 @@ namespace UnityEngine
             return hit;
         }
 
+        // the solids of other bodies or of none that the body may meet on this move
+        private static List<Collider2D> near(Rigidbody2D body, List<Collider2D> own, List<Collider2D> solids, Vector2 delta)
+        {
+            Shape reach = own[0].bounds;
+            Vector2 margin = new Vector2(Math.Abs(delta.x) + 1, Math.Abs(delta.y) + 1);
+            return solids.FindAll(c => c.attachedRigidbody != body && touches(c, Shape.box(reach.center, (reach.max - reach.min) / 2 + margin), 0));
+        }
+
+        // moves the body along one axis; bodies it runs into whose position is not frozen go on with it, sharing
+        // the move by their masses, each stopping where it meets a solid; kept is the share of its velocity left
+        private static List<Collider2D> push(Rigidbody2D body, Vector2 delta, List<Collider2D> own, List<Collider2D> others, List<Collider2D> solids, out float kept)
+        {
+            Vector3 start = body.transform.position;
+            List<Collider2D> hit = moveAxis(body, delta, own, others);
+            kept = hit.Count > 0 ? 0 : 1;
+            List<Rigidbody2D> pushed = new List<Rigidbody2D>();
+            float mass = body.mass;
+            foreach (Collider2D c in hit)
+            {
+                Rigidbody2D other = c.attachedRigidbody;
+                if (other != null && (other.constraints & RigidbodyConstraints2D.FreezePosition) != RigidbodyConstraints2D.FreezePosition && !pushed.Contains(other))
+                {
+                    pushed.Add(other);
+                    mass += other.mass;
+                }
+            }
+            if (pushed.Count == 0)
+            {
+                return hit;
+            }
+            Vector2 share = delta * (body.mass / mass);
+            body.transform.position = start;
+            foreach (Rigidbody2D other in pushed)
+            {
+                List<Collider2D> otherOwn = solidsOf(other, solids);
+                moveAxis(other, share, otherOwn, near(other, otherOwn, solids, share));
+            }
+            kept = moveAxis(body, share, own, others).Count > 0 ? 0 : body.mass / mass;
+            return hit;
+        }
+
         private static (GameObject, GameObject) pair(GameObject a, GameObject b)
         {
             return a.instanceId < b.instanceId ? (a, b) : (b, a);
@@ -555,19 +597,11 @@ namespace UnityEngine
                     body.transform.position += (Vector3)delta;
                     continue;
                 }
-                Shape reach = own[0].bounds;
-                Vector2 margin = new Vector2(Math.Abs(delta.x) + 1, Math.Abs(delta.y) + 1);
-                List<Collider2D> others = solids.FindAll(c => c.attachedRigidbody != body && touches(c, Shape.box(reach.center, (reach.max - reach.min) / 2 + margin), 0));
-                List<Collider2D> hit = moveAxis(body, new Vector2(delta.x, 0), own, others);
-                if (hit.Count > 0)
-                {
-                    body.velocity = new Vector2(0, body.velocity.y);
-                }
-                List<Collider2D> hitY = moveAxis(body, new Vector2(0, delta.y), own, others);
-                if (hitY.Count > 0)
-                {
-                    body.velocity = new Vector2(body.velocity.x, 0);
-                }
+                List<Collider2D> others = near(body, own, solids, delta);
+                List<Collider2D> hit = push(body, new Vector2(delta.x, 0), own, others, solids, out float keptX);
+                body.velocity = new Vector2(body.velocity.x * keptX, body.velocity.y);
+                List<Collider2D> hitY = push(body, new Vector2(0, delta.y), own, others, solids, out float keptY);
+                body.velocity = new Vector2(body.velocity.x, body.velocity.y * keptY);
                 hit.AddRange(hitY);
                 foreach (Collider2D mine in own)
                 {
