@@ -9,9 +9,14 @@ using UnityEngine.UI;
 // shows what the screen would.
 public static class Host
 {
-    public static void start(string scene)
+    // prefs: the file that keeps PlayerPrefs between runs, or none
+    public static void start(string scene, string prefs = null)
     {
         Engine.reset();
+        if (prefs != null)
+        {
+            PlayerPrefs.keepIn(prefs);
+        }
         Engine.addScene("Menu", MenuScenes.menu);
         Engine.addScene("Opening", MenuScenes.opening);
         Engine.addScene("Tutorial", TutorialScene.build);

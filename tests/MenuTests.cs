@@ -41,6 +41,7 @@ public class MenuTests
         Assert.Equal(3, dropdown.value);
 
         Play.input("press Resolution 1", "press Volume 0.25", "press Full Screen 0");
+        Assert.Equal("1280 x 1024 (5:4)", dropdown.shownValue);
         Assert.Equal(1024, Screen.height);
         Assert.Equal(1280f, PlayerPrefs.GetFloat("ResX"));
         Assert.Equal(1024f, PlayerPrefs.GetFloat("ResY"));

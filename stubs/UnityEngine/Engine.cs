@@ -60,7 +60,7 @@ namespace UnityEngine
             quitRequested = false;
             Time.reset();
             Input.reset();
-            PlayerPrefs.DeleteAll();
+            PlayerPrefs.reset();
             Screen.reset();
             Physics2D.reset();
             GUI.drawn.Clear();

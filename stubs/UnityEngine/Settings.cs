@@ -2,6 +2,8 @@
 // the cursor drawn with GUI, and Debug.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
 
 namespace UnityEngine
 {
@@ -112,6 +114,7 @@ namespace UnityEngine
     public static class PlayerPrefs
     {
         private static readonly Dictionary<string, object> values = new Dictionary<string, object>();
+        private static string file;
 
         public static int GetInt(string key, int defaultValue = 0)
         {
@@ -121,6 +124,7 @@ namespace UnityEngine
         public static void SetInt(string key, int value)
         {
             values[key] = value;
+            save();
         }
 
         public static float GetFloat(string key, float defaultValue = 0)
@@ -131,11 +135,52 @@ namespace UnityEngine
         public static void SetFloat(string key, float value)
         {
             values[key] = value;
+            save();
         }
 
-        public static void DeleteAll()
+        // host: keeps the prefs between runs in this file, a line each (key, int or float, value), reading
+        // what an earlier run left there
+        public static void keepIn(string path)
+        {
+            file = path;
+            if (!File.Exists(path))
+            {
+                return;
+            }
+            foreach (string line in File.ReadAllLines(path))
+            {
+                string[] parts = line.Split('\t');
+                if (parts.Length == 3 && parts[1] == "int" && int.TryParse(parts[2], NumberStyles.Integer, CultureInfo.InvariantCulture, out int i))
+                {
+                    values[parts[0]] = i;
+                }
+                else if (parts.Length == 3 && parts[1] == "float" && float.TryParse(parts[2], NumberStyles.Float, CultureInfo.InvariantCulture, out float f))
+                {
+                    values[parts[0]] = f;
+                }
+            }
+        }
+
+        private static void save()
+        {
+            if (file == null)
+            {
+                return;
+            }
+            List<string> lines = new List<string>();
+            foreach (KeyValuePair<string, object> v in values)
+            {
+                lines.Add(v.Key + "\t" + (v.Value is int ? "int" : "float") + "\t" + Convert.ToString(v.Value, CultureInfo.InvariantCulture));
+            }
+            Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(file)));
+            File.WriteAllLines(file, lines);
+        }
+
+        // a new run starts with none, kept nowhere
+        internal static void reset()
         {
             values.Clear();
+            file = null;
         }
     }
 

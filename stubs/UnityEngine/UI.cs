@@ -154,6 +154,7 @@ namespace UnityEngine.UI
                 if (v != selected)
                 {
                     selected = v;
+                    RefreshShownValue();
                     onValueChanged.Invoke(v);
                 }
             }
