@@ -69,7 +69,7 @@ public class EnemyTests
     }
 
     [Fact]
-    public void anEnemyPushesTheCaseOnItsPathAsideToReachThePlayer()
+    public void anEnemyPushesTheCaseOnItsPathAlongToReachThePlayer()
     {
         Transform ground = FightTests.quietFight();
         GameObject box = FightTests.spawn(LevelInfo.Instance.barrelPrefabs[1], ground, -19.5f, 0.5f);

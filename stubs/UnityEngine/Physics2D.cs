@@ -524,6 +524,11 @@ namespace UnityEngine
             return hit;
         }
 
+        private static bool frozen(Rigidbody2D body)
+        {
+            return (body.constraints & RigidbodyConstraints2D.FreezePosition) == RigidbodyConstraints2D.FreezePosition;
+        }
+
         // the solids of other bodies or of none that the body may meet on this move
         private static List<Collider2D> near(Rigidbody2D body, List<Collider2D> own, List<Collider2D> solids, Vector2 delta)
         {
@@ -544,7 +549,7 @@ namespace UnityEngine
             foreach (Collider2D c in hit)
             {
                 Rigidbody2D other = c.attachedRigidbody;
-                if (other != null && (other.constraints & RigidbodyConstraints2D.FreezePosition) != RigidbodyConstraints2D.FreezePosition && !pushed.Contains(other))
+                if (other != null && !frozen(other) && !pushed.Contains(other))
                 {
                     pushed.Add(other);
                     mass += other.mass;
@@ -587,7 +592,7 @@ namespace UnityEngine
                 Vector2 velocity = body.velocity;
                 Vector2 delta = body.moveTarget.HasValue ? body.moveTarget.Value - body.position : velocity * dt;
                 body.moveTarget = null;
-                if ((body.constraints & RigidbodyConstraints2D.FreezePosition) == RigidbodyConstraints2D.FreezePosition)
+                if (frozen(body))
                 {
                     delta = Vector2.zero;
                 }

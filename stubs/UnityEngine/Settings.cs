@@ -150,14 +150,7 @@ namespace UnityEngine
             foreach (string line in File.ReadAllLines(path))
             {
                 string[] parts = line.Split('\t');
-                if (parts.Length == 3 && parts[1] == "int" && int.TryParse(parts[2], NumberStyles.Integer, CultureInfo.InvariantCulture, out int i))
-                {
-                    values[parts[0]] = i;
-                }
-                else if (parts.Length == 3 && parts[1] == "float" && float.TryParse(parts[2], NumberStyles.Float, CultureInfo.InvariantCulture, out float f))
-                {
-                    values[parts[0]] = f;
-                }
+                values[parts[0]] = parts[1] == "int" ? (object)int.Parse(parts[2], CultureInfo.InvariantCulture) : float.Parse(parts[2], CultureInfo.InvariantCulture);
             }
         }
 
