@@ -80,4 +80,23 @@ public class EnemyTests
         Assert.True((staff.transform.position - GameObject.Find("hero1").transform.position).magnitude < 1);
         Play.noExceptionLogged();
     }
+
+    [Fact]
+    public void aDualieTrooperDashingIntoTheSouthWallStaysInTheRoom()
+    {
+        Transform ground = FightTests.quietFight();
+        Play.input("key S 3");
+        // the trooper faces the player along the wall, so its dashes to either side run north or into the wall
+        float wall = GameObject.Find("hero1").transform.position.y;
+        Enemy dualie = FightTests.spawn(LevelInfo.Instance.getEnemyPrefabs().Single(p => p.name == "DualieTrooper"), ground, -22.5f, wall).GetComponent<Enemy>();
+        float lowest = wall;
+        for (int i = 0; i < 10 / Engine.frameTime && dualie != null; i++)
+        {
+            lowest = Mathf.Min(lowest, dualie.transform.position.y);
+            Engine.step();
+        }
+        Assert.True(dualie != null);
+        Assert.True(lowest > wall - 0.5f);
+        Play.noExceptionLogged();
+    }
 }

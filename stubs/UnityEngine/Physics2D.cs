@@ -490,23 +490,30 @@ namespace UnityEngine
             return hit;
         }
 
-        // moves the body along one axis, stopping where it would run into a solid
+        // moves the body along one axis in short steps, stopping at the first solid it would run into
         private static List<Collider2D> moveAxis(Rigidbody2D body, Vector2 delta, List<Collider2D> own, List<Collider2D> others)
         {
+            List<Collider2D> hit = new List<Collider2D>();
             if (delta == Vector2.zero)
             {
-                return new List<Collider2D>();
+                return hit;
             }
             Transform t = body.transform;
             Vector3 start = t.position;
             Dictionary<(Collider2D, long), float> before = blockers(own, others);
-            t.position = start + (Vector3)delta;
-            List<Collider2D> hit = blocking(before, blockers(own, others));
+            int steps = (int)Math.Ceiling(delta.magnitude / 0.1f);
+            float lo = 0, hi = 0;
+            for (int k = 1; k <= steps && hit.Count == 0; k++)
+            {
+                lo = hi;
+                hi = (float)k / steps;
+                t.position = start + (Vector3)(delta * hi);
+                hit = blocking(before, blockers(own, others));
+            }
             if (hit.Count == 0)
             {
                 return hit;
             }
-            float lo = 0, hi = 1;
             for (int i = 0; i < 10; i++)
             {
                 float mid = (lo + hi) / 2;
