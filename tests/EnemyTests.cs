@@ -9,8 +9,12 @@ public class EnemyTests
     private static Enemy alone(string type)
     {
         Transform ground = FightTests.quietFight();
-        GameObject prefab = LevelInfo.Instance.getEnemyPrefabs().Single(p => p.name == type);
-        return FightTests.spawn(prefab, ground, -22.5f, 0.5f).GetComponent<Enemy>();
+        return FightTests.spawn(prefab(type), ground, -22.5f, 0.5f).GetComponent<Enemy>();
+    }
+
+    private static GameObject prefab(string type)
+    {
+        return LevelInfo.Instance.getEnemyPrefabs().Single(p => p.name == type);
     }
 
     private static List<int> volleys(List<int> perFrame)
@@ -73,7 +77,7 @@ public class EnemyTests
     {
         Transform ground = FightTests.quietFight();
         GameObject box = FightTests.spawn(LevelInfo.Instance.barrelPrefabs[1], ground, -19.5f, 0.5f);
-        Enemy staff = FightTests.spawn(LevelInfo.Instance.getEnemyPrefabs().Single(p => p.name == "StaffTrooper"), ground, -22.5f, 0.5f).GetComponent<Enemy>();
+        Enemy staff = FightTests.spawn(prefab("StaffTrooper"), ground, -22.5f, 0.5f).GetComponent<Enemy>();
         Play.input("key S 0.3", "wait 6");
         Assert.True(box.transform.position.x > -18);
         Assert.True(LevelInfo.Instance.getPlayerHealth() < LevelInfo.Instance.getMaxPlayerHealth());
@@ -88,7 +92,7 @@ public class EnemyTests
         Play.input("key S 3");
         // the trooper faces the player along the wall, so its dashes to either side run north or into the wall
         float wall = GameObject.Find("hero1").transform.position.y;
-        Enemy dualie = FightTests.spawn(LevelInfo.Instance.getEnemyPrefabs().Single(p => p.name == "DualieTrooper"), ground, -22.5f, wall).GetComponent<Enemy>();
+        Enemy dualie = FightTests.spawn(prefab("DualieTrooper"), ground, -22.5f, wall).GetComponent<Enemy>();
         float lowest = wall;
         for (int i = 0; i < 10 / Engine.frameTime && dualie != null; i++)
         {
