@@ -19,7 +19,7 @@ public class AbilityTests
         Assert.Equal(0, hero.GetComponent<SpriteRenderer>().color.a);
         Assert.True(GameObject.Find("Blink Ability/Cooldown") != null);
         Play.input("wait 1");
-        Assert.True(((Vector2)hero.position - new Vector2(3, 2.5f)).magnitude < 0.34f);
+        Assert.Equal(new Vector2(3, 2.5f), (Vector2)hero.position);
         Play.input("wait 0.3");
         Assert.Equal(1, hero.GetComponent<SpriteRenderer>().color.a);
 
@@ -44,8 +44,8 @@ public class AbilityTests
         Play.input("seed 4", "wait 3", "mouse -20 0.5", "key W 0.12", "key A 2.8");
         Assert.Equal(-11.2f, hero.position.x, 1);
         Play.input("mouse -15 2.5", "key F", "wait 1.1");
-        Assert.InRange(hero.position.x, -14.6f, -14.3f);
-        Assert.InRange(hero.position.y, 2.1f, 2.3f);
+        Assert.InRange(hero.position.x, -14.8f, -14.7f);
+        Assert.InRange(hero.position.y, 2.3f, 2.4f);
         Assert.Equal("ACTIVE", Play.roomAt(-21, 0).getState());
 
         Play.input("key I", "wait 5", "mouse -9 0.5", "key F", "wait 1.1");

@@ -58,5 +58,12 @@ public class PathfindingTests
         map.SetTile(new Vector3Int(3, -4, 0), wall);
         pathfinding.generateArray(map);
         Assert.Null(pathfinding.findVectorPath(new Vector2(-2.5f, -2.5f), new Vector2(2.5f, -2.5f), true));
+
+        // 11 wide and centred right of 0: the doorway in the west wall is still on the grid
+        map.SetTile(new Vector3Int(5, 0, 0), wall);
+        map.SetTile(new Vector3Int(-5, -3, 0), null);
+        pathfinding.generateArray(map);
+        path = pathfinding.findVectorPath(new Vector2(-2.5f, -2.5f), new Vector2(-4.5f, -2.5f), true);
+        Assert.Equal(new Vector2(-5, -3), path[path.Count - 1]);
     }
 }

@@ -54,6 +54,8 @@ public class TutorialTests
 
         playTutorial(10);
         Assert.Equal(10, phase);
+        Play.input("mouse 40.5 -0.5", "rclick 0.2");
+        Play.noExceptionLogged();
         Play.input("mouse 40 0.5", "key D 1");
         Assert.Equal(11, phase);
         Assert.Equal(33.25f, GameObject.Find("hero1").transform.position.x, 2);

@@ -422,7 +422,10 @@ public class Abilities : MonoBehaviour
                 }
             }
             count--;
-            currPos = currPos - dir.normalized/3;
+            if (!canBlink)
+            {
+                currPos = currPos - dir.normalized/3;
+            }
         }
 
         if(corridor && playerController.getIsFighting())

@@ -66,13 +66,13 @@ public class Pathfinding : MonoBehaviour
             xAdj = Mathf.FloorToInt(bounds.center.x);
         }
         else{
-            xAdj = Mathf.CeilToInt(bounds.center.x);
+            xAdj = Mathf.FloorToInt(bounds.center.x);
         }
         if(bounds.center.y < 0){
             yAdj = Mathf.FloorToInt(bounds.center.y);
         }
         else{
-            yAdj = Mathf.CeilToInt(bounds.center.y);
+            yAdj = Mathf.FloorToInt(bounds.center.y);
         }
 
         xAdj -= bounds.size.x / 2;

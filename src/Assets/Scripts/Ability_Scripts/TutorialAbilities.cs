@@ -85,8 +85,9 @@ public class TutorialAbilities : Abilities
                 }
 
                 // stop dragging enemies
-                if (dragging[i].tag == "Enemy") {
-                    dragging.RemoveAt(i);
+                Rigidbody2D body = dragging[i];
+                if (body.tag == "Enemy") {
+                    dragging.RemoveAt(i--);
                 }
 
                 // store the distance and normalize the direction
@@ -94,11 +95,11 @@ public class TutorialAbilities : Abilities
                 mouseDir.Normalize();
 
                 // calculate the amount of force to push an enemy based on distance, the amount of force stored in holding, and the weight of the enemy
-                float xForce = Mathf.Clamp(0.3f * mouseDir.x * Mathf.Pow(1,(1/forceStrength)) * Mathf.Pow(forceStrength,1.2f) / dragging[i].mass * Mathf.Clamp(magni*magni, 0, 3), -40, 40);
-                float yForce = Mathf.Clamp(0.3f * mouseDir.y * Mathf.Pow(1,(1/forceStrength)) * Mathf.Pow(forceStrength,1.2f) / dragging[i].mass * Mathf.Clamp(magni*magni, 0, 3), -40, 40);
+                float xForce = Mathf.Clamp(0.3f * mouseDir.x * Mathf.Pow(1,(1/forceStrength)) * Mathf.Pow(forceStrength,1.2f) / body.mass * Mathf.Clamp(magni*magni, 0, 3), -40, 40);
+                float yForce = Mathf.Clamp(0.3f * mouseDir.y * Mathf.Pow(1,(1/forceStrength)) * Mathf.Pow(forceStrength,1.2f) / body.mass * Mathf.Clamp(magni*magni, 0, 3), -40, 40);
 
                 // move enemies to the mouse position
-                dragging[i].velocity = new Vector2(xForce, yForce);
+                body.velocity = new Vector2(xForce, yForce);
             }
 
 
@@ -263,7 +264,9 @@ public class TutorialAbilities : Abilities
                 }
             }
             interval--;
-            newPos = newPos - blinkDir.normalized/3;
+            if (!destSet) {
+                newPos = newPos - blinkDir.normalized/3;
+            }
         }
         if (corridor) {
             destSet = false;
