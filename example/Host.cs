@@ -46,6 +46,11 @@ public static class Host
                 Engine.run(number(words, 1, 0));
                 break;
             case "key":
+                if (words.Length < 2)
+                {
+                    Console.WriteLine("key needs a name");
+                    return false;
+                }
                 hold(words[1], words);
                 break;
             case "click":
@@ -127,6 +132,10 @@ public static class Host
         if (control.GetComponent<Button>() != null)
         {
             control.GetComponent<Button>().onClick.Invoke();
+        }
+        else if (value == null && control.GetComponent<Toggle>() == null)
+        {
+            Console.WriteLine("no value for " + name);
         }
         else if (control.GetComponent<Slider>() != null)
         {

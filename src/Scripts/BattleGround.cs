@@ -193,6 +193,10 @@ public class BattleGround : MonoBehaviour
                         }
                     }
                 }
+                if (!posGood)
+                {
+                    continue;
+                }
                 enemyPos.Add(pos);
                 GameObject go = Instantiate(enemyChoice, pos, Quaternion.identity);
                 enemies.Add(go);
@@ -242,6 +246,10 @@ public class BattleGround : MonoBehaviour
                         break;
                     }
                 }
+            }
+            if (!posGood)
+            {
+                continue;
             }
             barrelPos.Add(pos);
             int choice = UnityEngine.Random.Range(0, LevelInfo.Instance.barrelPrefabs.Length);
@@ -300,6 +308,10 @@ public class BattleGround : MonoBehaviour
                         break;
                     }
                 }
+            }
+            if (!posGood)
+            {
+                continue;
             }
             explBarrelPos.Add(pos);
             GameObject go = Instantiate(explBarrelPrefab, pos, Quaternion.identity);

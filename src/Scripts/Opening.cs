@@ -53,7 +53,7 @@ public class Opening : MonoBehaviour
                 }
             }
 
-            if (Input.GetButtonDown("Fire1")) {
+            if (Input.GetButtonDown("Fire1") && !finished) {
                 if (letterIndex == -1) {
                     currIndex++;
                     letterIndex = 0;

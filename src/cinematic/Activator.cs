@@ -105,14 +105,14 @@ public class Activator : MonoBehaviour
         {
             if (newColor.a >= alpha)
             {
-                newColor.a -= fadeSpeed * Time.deltaTime;
+                newColor.a = Mathf.Max(newColor.a - fadeSpeed * Time.deltaTime, alpha);
                 filter.color = newColor;
                 minimapColor.a = 1 - newColor.a;
                 minimap.color = minimapColor;
             }
             else
             {
-                newColor.a += fadeSpeed * Time.deltaTime;
+                newColor.a = Mathf.Min(newColor.a + fadeSpeed * Time.deltaTime, alpha);
                 filter.color = newColor;
                 minimapColor.a = 1 - newColor.a;
                 minimap.color = minimapColor;

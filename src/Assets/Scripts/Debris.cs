@@ -22,6 +22,7 @@ public class Debris : MonoBehaviour
     {
         GetComponent<Rigidbody2D>().velocity = force;
         GetComponent<BoxCollider2D>().isTrigger = false;
+        CancelInvoke();
         Invoke("deactivate", 0.5f);
     }
 }

@@ -638,7 +638,7 @@ public abstract class Enemy : MonoBehaviour
     /// Make them patrol until they suddenly see player
     /// </summary>
     public virtual void dropAggro(){
-        if(state == "CHASE"){
+        if(state == "CHASE" || state == "ALERT"){
             timeUntilAlert = Time.time + 3f;
         }
         state = "PATROL";

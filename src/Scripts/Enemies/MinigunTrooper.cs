@@ -99,6 +99,9 @@ public class MinigunTrooper : Miniboss
             // set next time they can fire
             nextFireTime = Time.time + 1f/(indFireRate * levelInfo.getEnemyFireRate());
         }
+
+        // stop moving, as the speed is 0 while bursting
+        move();
     }
 
     /// <summary>

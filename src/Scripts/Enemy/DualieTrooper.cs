@@ -308,6 +308,8 @@ public class DualieTrooper : Miniboss
                     Invoke("stopDying", 0.2f);
                     animator.Play("st_hurt");
                 }
+                else
+                    Invoke("flipBack", 0.5f);
             }
         }
     }

@@ -25,6 +25,7 @@ public class MinibossManager : MonoBehaviour
     private bool inCorridor;
     private bool goingNext;
     private bool textScened;
+    private bool textEnded;
 
     private void Awake()
     {
@@ -85,8 +86,9 @@ public class MinibossManager : MonoBehaviour
                     cameraTarget.GetComponent<CameraTarget>().setMovement(false);
                 }
             }
-            if (textScened && !TextManager.Instance.texting)
+            if (textScened && !textEnded && !TextManager.Instance.texting)
             {
+                textEnded = true;
                 player.GetComponent<PlayerController>().mobilize();
                 cameraTarget.GetComponent<CameraTarget>().setMovement(true);
             }

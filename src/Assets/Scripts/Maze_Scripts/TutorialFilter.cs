@@ -90,12 +90,12 @@ public class TutorialFilter : MonoBehaviour {
 
         while (Mathf.Abs(newColor.a - alpha) > 0.1f) {
             if (newColor.a >= alpha) {
-                newColor.a -= fadeSpeed * Time.deltaTime;
+                newColor.a = Mathf.Max(newColor.a - fadeSpeed * Time.deltaTime, alpha);
                 filter.color = newColor;
                 minimapColor.a = 1 - newColor.a;
                 minimap.color = minimapColor;
             } else {
-                newColor.a += fadeSpeed * Time.deltaTime;
+                newColor.a = Mathf.Min(newColor.a + fadeSpeed * Time.deltaTime, alpha);
                 filter.color = newColor;
                 minimapColor.a = 1 - newColor.a;
                 minimap.color = minimapColor;

@@ -96,7 +96,7 @@ public class RifleBoss : Boss
             if (rand > 0.75f)
             {
                 changeAction("SPRAY");
-                numSprays = Random.Range(1, maxSprays);
+                numSprays = Random.Range(1, maxSprays + 1);
             }
             else if (rand > 0.4f)
             {
