@@ -159,7 +159,7 @@ public class BattleGround : MonoBehaviour
                         posGood = false;
                         continue;
                     }
-                    if (pos == ((Vector2)player.position))
+                    if (pos == player.position)
                     {
                         posGood = false;
                     }
@@ -228,7 +228,7 @@ public class BattleGround : MonoBehaviour
                     posGood = false;
                     continue;
                 }
-                if (pos == ((Vector2)player.position))
+                if (pos == player.position)
                 {
                     posGood = false;
                 }
@@ -282,7 +282,7 @@ public class BattleGround : MonoBehaviour
                     posGood = false;
                     continue;
                 }
-                if (pos == ((Vector2)player.position))
+                if (pos == player.position)
                 {
                     posGood = false;
                 }

@@ -58,8 +58,7 @@ public abstract class Object : MonoBehaviour
 
             Vector2 rbVelocity = GetComponent<Rigidbody2D>().velocity;
             
-            foreach (Transform item in brokenObj.transform) {
-                Component child = item as Component;
+            foreach (Transform child in brokenObj.transform) {
                 float x = Random.Range(-velocity.x / 1.5f, velocity.x * 2);
                 float y = Random.Range(-velocity.y / 1.5f, velocity.y * 2);
                 child.GetComponent<Rigidbody2D>().velocity = new Vector2(x, y) + (rbVelocity * 0.5f);

@@ -204,7 +204,7 @@ public abstract class Enemy : MonoBehaviour
             nextAlertTime = alertTime + Time.time;
 
             // instantiate alert effect
-            GameObject alert = Instantiate(alertEffectPrefab, enemy.position, Quaternion.identity) as GameObject;
+            GameObject alert = Instantiate(alertEffectPrefab, enemy.position, Quaternion.identity);
             alert.transform.SetParent(gameObject.transform);
             alert.transform.position += new Vector3(0f, 1f, 0f);
             Destroy(alert, 1f);
@@ -335,7 +335,7 @@ public abstract class Enemy : MonoBehaviour
             nextAlertTime = alertTime + Time.time;
 
             // instantiate alert effect
-            GameObject alert = Instantiate(alertEffectPrefab, enemy.position, Quaternion.identity) as GameObject;
+            GameObject alert = Instantiate(alertEffectPrefab, enemy.position, Quaternion.identity);
             alert.transform.SetParent(gameObject.transform);
             alert.transform.position += new Vector3(0f, 1f, 0f);
             Destroy(alert, 1f);
@@ -431,7 +431,7 @@ public abstract class Enemy : MonoBehaviour
         bulletPool.spawnFromPool("EnemyBullet", aimObject.position, levelInfo.getEnemyBulletSpeed() * indBulletSpeed, rotation);
 
         // instantiate blaster effect
-        GameObject blast = Instantiate(blasterEffectPrefab, aimObject.position, aimObject.rotation) as GameObject;
+        GameObject blast = Instantiate(blasterEffectPrefab, aimObject.position, aimObject.rotation);
         blast.transform.Rotate(new Vector3(0f, 0f, 90f));
         blast.transform.position += blast.transform.up * -0.1f + blast.transform.right * 0.2f;
         Destroy(blast, 0.15f);
@@ -440,7 +440,7 @@ public abstract class Enemy : MonoBehaviour
         blasterAnimator.Play(weaponName);
 
         // play shoot sound
-        SoundManager.Instance.playSound(SoundManager.Sound.enemyLaser, (Vector2)transform.position);
+        SoundManager.Instance.playSound(SoundManager.Sound.enemyLaser, transform.position);
     }
 
     // to calculate enemy's next step
@@ -558,7 +558,7 @@ public abstract class Enemy : MonoBehaviour
 
             if(health <= 0){
                 // death sound
-                SoundManager.Instance.playSound(SoundManager.Sound.dying, (Vector2)transform.position);
+                SoundManager.Instance.playSound(SoundManager.Sound.dying, transform.position);
                 if(byPlayer){
                     levelInfo.restoreForce(5);
                 }
@@ -584,7 +584,7 @@ public abstract class Enemy : MonoBehaviour
             }
             else{
                 // hit sound
-                SoundManager.Instance.playSound(SoundManager.Sound.hit, (Vector2)transform.position);
+                SoundManager.Instance.playSound(SoundManager.Sound.hit, transform.position);
                 Invoke("flipBack", 0.5f);
                 Invoke("stopDying", 0.2f);
                 animator.Play("st_hurt");

@@ -148,7 +148,7 @@ public class MinigunTrooper : Miniboss
                 dying = true;
                 animator.Play("st_dying");
                 // death sound
-                SoundManager.Instance.playSound(SoundManager.Sound.dying, (Vector2)transform.position);
+                SoundManager.Instance.playSound(SoundManager.Sound.dying, transform.position);
                 if(byPlayer){
                     levelInfo.restoreForce(5);
                 }
@@ -172,7 +172,7 @@ public class MinigunTrooper : Miniboss
             }
             else{
                 // hit sound
-                SoundManager.Instance.playSound(SoundManager.Sound.hit, (Vector2)transform.position);
+                SoundManager.Instance.playSound(SoundManager.Sound.hit, transform.position);
                 Invoke("flipBack", 0.5f);
                 animator.Play("st_hurt");
             }

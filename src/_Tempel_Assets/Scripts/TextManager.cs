@@ -29,7 +29,7 @@ public class TextManager : MonoBehaviour
     // Start is called before the first frame update
     void Start()
     {
-        text = textBox.transform.Find("Text").GetComponent<Text>() as Text;
+        text = textBox.transform.Find("Text").GetComponent<Text>();
     }
     public void setSentences(string[] s)
     {
