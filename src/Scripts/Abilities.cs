@@ -331,10 +331,10 @@ public class Abilities : MonoBehaviour
         playerController.changePos(pos);
         yield return new WaitForSeconds(time);
         cam.setThreshold(threshold);
-        GameObject pos2 = Instantiate(reEchoEffectPrefab, new Vector2(0, 0.3f), Quaternion.identity);
+        GameObject effect = Instantiate(reEchoEffectPrefab, new Vector2(0, 0.3f), Quaternion.identity);
 
         SoundManager.Instance.playSound(SoundManager.Sound.blink, new Vector2(0, 0));
-        Destroy(pos2, 0.6f);
+        Destroy(effect, 0.6f);
     }
 
     protected virtual void blink()

@@ -108,8 +108,8 @@ public class Corridor : MonoBehaviour
             newPos.x += arr[i, 0];
             newPos.y += arr[i, 1];
             Tilemap roomTilemap = transform.parent.GetComponent<Tilemap>();
-            Tile temp = tiles.GetTile<Tile>(newPos); //Gets the contents of the Grid
-            if (temp != null && temp.name == RoomTemplates.Instance.floorTile.name)
+            Tile tile = tiles.GetTile<Tile>(newPos); //Gets the contents of the Grid
+            if (tile != null && tile.name == RoomTemplates.Instance.floorTile.name)
             {
                 isSpawned = false;
             }
@@ -122,15 +122,15 @@ public class Corridor : MonoBehaviour
                 minimap.SetTile(newPos, minimapTile);   
                 if (arr[i, 0] == 1)
                 {
-                    if (temp == null)
+                    if (tile == null)
                     {
                         tiles.SetTile(newPos, RoomTemplates.Instance.wallTileL);
                     }
-                    else if (temp.name == RoomTemplates.Instance.wallTileU.name)
+                    else if (tile.name == RoomTemplates.Instance.wallTileU.name)
                     {
                         tiles.SetTile(newPos, RoomTemplates.Instance.wallTileUL);
                     }
-                    else if (temp.name == RoomTemplates.Instance.wallTileD.name)
+                    else if (tile.name == RoomTemplates.Instance.wallTileD.name)
                     {
                         tiles.SetTile(newPos, RoomTemplates.Instance.wallTileDL);
                     }
@@ -141,15 +141,15 @@ public class Corridor : MonoBehaviour
                 }
                 else if (arr[i, 0] == -1)
                 {
-                    if (temp == null)
+                    if (tile == null)
                     {
                         tiles.SetTile(newPos, RoomTemplates.Instance.wallTileR);
                     }
-                    else if (temp.name == RoomTemplates.Instance.wallTileU.name)
+                    else if (tile.name == RoomTemplates.Instance.wallTileU.name)
                     {
                         tiles.SetTile(newPos, RoomTemplates.Instance.wallTileUR);
                     }
-                    else if (temp.name == RoomTemplates.Instance.wallTileD.name)
+                    else if (tile.name == RoomTemplates.Instance.wallTileD.name)
                     {
                         tiles.SetTile(newPos, RoomTemplates.Instance.wallTileDR);
                     }
@@ -160,15 +160,15 @@ public class Corridor : MonoBehaviour
                 }
                 else if (arr[i, 1] == 1)
                 {
-                    if (temp == null)
+                    if (tile == null)
                     {
                         tiles.SetTile(newPos, RoomTemplates.Instance.wallTileD);
                     }
-                    else if (temp.name == RoomTemplates.Instance.wallTileR.name)
+                    else if (tile.name == RoomTemplates.Instance.wallTileR.name)
                     {
                         tiles.SetTile(newPos, RoomTemplates.Instance.wallTileDR);
                     }
-                    else if (temp.name == RoomTemplates.Instance.wallTileL.name)
+                    else if (tile.name == RoomTemplates.Instance.wallTileL.name)
                     {
                         tiles.SetTile(newPos, RoomTemplates.Instance.wallTileDL);
                     }
@@ -179,15 +179,15 @@ public class Corridor : MonoBehaviour
                 }
                 else
                 {
-                    if (temp == null)
+                    if (tile == null)
                     {
                         tiles.SetTile(newPos, RoomTemplates.Instance.wallTileU);
                     }
-                    else if (temp.name == RoomTemplates.Instance.wallTileR.name)
+                    else if (tile.name == RoomTemplates.Instance.wallTileR.name)
                     {
                         tiles.SetTile(newPos, RoomTemplates.Instance.wallTileUR);
                     }
-                    else if (temp.name == RoomTemplates.Instance.wallTileL.name)
+                    else if (tile.name == RoomTemplates.Instance.wallTileL.name)
                     {
                         tiles.SetTile(newPos, RoomTemplates.Instance.wallTileUL);
                     }

@@ -91,8 +91,7 @@ public class RoomManager : MonoBehaviour
 
         if (hasExit)
         {
-            Vector2 temp = playerPos - exitPos + new Vector2(-0.5f, -0.5f);
-            if (temp.magnitude < 1f && !exiting)
+            if ((playerPos - exitPos + new Vector2(-0.5f, -0.5f)).magnitude < 1f && !exiting)
             {
                 exiting = true;
 

@@ -180,14 +180,14 @@ public class TutorialAbilities : Abilities
         // delay the reappear of the clone
         yield return new WaitForSeconds(delay);
         CameraTarget cam = GameObject.Find("CameraPos").GetComponent<CameraTarget>();
-        float temp = cam.threshold;
+        float threshold = cam.threshold;
         cam.setThreshold(0);
         // move the player to the clone position
         tutController.changePos(pos);
 
         // wait for the player to reappear
         yield return new WaitForSeconds(time);
-        cam.setThreshold(temp);
+        cam.setThreshold(threshold);
         // create a cloning pouring effect for the cloning
         GameObject goCreate = Object.Instantiate(reEchoEffectPrefab, new Vector2(0,0.3f), Quaternion.identity);
         // play the sound of teleport

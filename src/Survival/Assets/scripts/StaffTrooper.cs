@@ -110,17 +110,17 @@ public class StaffTrooper : Miniboss
         StartCoroutine(sineThrow(dur));
     }
 
-    private IEnumerator sineThrow(float speed)
+    private IEnumerator sineThrow(float dur)
     {
         Vector2 orig = aimObject.localPosition;
         Vector2 throwDir = lookDir;
-        for (int i = 0; i < 60 * speed; i++)
+        for (int i = 0; i < 60 * dur; i++)
         {
             if (throwDir.magnitude > staffThrowRange)
             {
                 throwDir = throwDir.normalized * staffThrowRange;
             }
-            aimObject.localPosition = orig + throwDir * Mathf.Sin(Mathf.PI * i / (60 * speed));
+            aimObject.localPosition = orig + throwDir * Mathf.Sin(Mathf.PI * i / (60 * dur));
 
             if (i % 25 == 0)
             {
@@ -139,7 +139,7 @@ public class StaffTrooper : Miniboss
                     }
                     else if (col.gameObject.tag == "Object")
                     {
-                        col.gameObject.GetComponent<Object>().getHit(1, (throwDir * Mathf.Cos(Mathf.PI * i / (60 * speed))) * Mathf.PI * 2 / speed);
+                        col.gameObject.GetComponent<Object>().getHit(1, (throwDir * Mathf.Cos(Mathf.PI * i / (60 * dur))) * Mathf.PI * 2 / dur);
                     }
                 }
             }
