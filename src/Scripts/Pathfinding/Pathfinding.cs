@@ -62,18 +62,8 @@ public class Pathfinding : MonoBehaviour
         // create array
         array = new Node[bounds.size.x, bounds.size.y];
         // set adjusting amounts
-        if(bounds.center.x < 0){
-            xAdj = Mathf.FloorToInt(bounds.center.x);
-        }
-        else{
-            xAdj = Mathf.FloorToInt(bounds.center.x);
-        }
-        if(bounds.center.y < 0){
-            yAdj = Mathf.FloorToInt(bounds.center.y);
-        }
-        else{
-            yAdj = Mathf.FloorToInt(bounds.center.y);
-        }
+        xAdj = Mathf.FloorToInt(bounds.center.x);
+        yAdj = Mathf.FloorToInt(bounds.center.y);
 
         xAdj -= bounds.size.x / 2;
         yAdj -= bounds.size.y / 2;
