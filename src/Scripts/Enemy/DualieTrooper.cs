@@ -302,14 +302,12 @@ public class DualieTrooper : Miniboss
             {
                 SoundManager.Instance.playSound(SoundManager.Sound.hit, transform.position); // hurt sound if not dead yet
                 // flip back the hit animation after 0.5 seconds
+                Invoke("flipBack", 0.5f);
                 if (state != "SPIN")
                 {
-                    Invoke("flipBack", 0.5f);
                     Invoke("stopDying", 0.2f);
                     animator.Play("st_hurt");
                 }
-                else
-                    Invoke("flipBack", 0.5f);
             }
         }
     }
